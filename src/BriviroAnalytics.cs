@@ -436,6 +436,6 @@ namespace Briviro
         private const int DefaultMaxCacheCount = 100;
         private const int DefaultPostCountPerCycle = 15;
         private const int DefaultPostMonitorPerCycle = 5;
-        private const string CacheFileExtension = ".myd";
+        internal const string CacheFileExtension = ".myd";
     }
 }
