@@ -36,9 +36,9 @@ namespace Example
             analytics.PostChannel(ChannelActionType.Install, "example-channel", false, "user-1");
             analytics.PostNow();
 
-            analytics.PostEvent("exit");
+            // Gives the sender time to post; what is still queued at shutdown is cached.
+            Thread.Sleep(3000);
             analytics.CacheDataToLocal();
-            Thread.Sleep(2000);
             analytics.Dispose();
         }
     }

@@ -1,12 +1,14 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using Briviro.Utils;
 using Xunit;
 
 namespace Briviro.Tests
 {
-    public class StartTests
+    public class StartTests : TestBase
     {
         [Fact]
         public void HeaderIsStableAcrossInstancesAndDescribesThisMachine()
@@ -23,6 +25,35 @@ namespace Briviro.Tests
                     .Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)[1];
                 Assert.Equal((ulong.Parse(memTotalKb) / 1024.0 / 1024.0).ToString("F1") + "G", first.HardwareInfo.RamSiz);
             }
+        }
+
+        [Fact]
+        public void CrashWritesADumpWithTheLinesOfEveryCrashedHandler()
+        {
+            var child = Process.Start(new ProcessStartInfo("mono", "\"" + typeof(CrashProgram).Assembly.Location + "\"")
+            {
+                UseShellExecute = false
+            });
+            Assert.True(child.WaitForExit(60000));
+            Assert.NotEqual(0, child.ExitCode);
+
+            var dump = File.ReadAllText(Directory.GetFiles(AppPath.CrashInfoFolder).Single());
+            Assert.Contains("appkey: crash-key", dump);
+            Assert.Contains("version: 2.0", dump);
+            var separator = Environment.NewLine + new string('-', 35) + Environment.NewLine;
+            Assert.Contains("first" + separator + "second", dump);
+        }
+
+        [Theory]
+        [InlineData(99, "0.1秒以内")]
+        [InlineData(100, "0.1~0.5秒")]
+        [InlineData(499, "0.1~0.5秒")]
+        [InlineData(500, "0.5~1秒")]
+        [InlineData(179999, "120~180秒")]
+        [InlineData(180000, "180秒以上")]
+        public void DurationsFallIntoTheirBuckets(long milliseconds, string bucket)
+        {
+            Assert.Equal(bucket, milliseconds.ConvertMilliseconds());
         }
     }
 }
