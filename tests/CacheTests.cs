@@ -16,11 +16,6 @@ namespace Briviro.Tests
                 : new string[0];
         }
 
-        private static string[] EventIds(JObject payload)
-        {
-            return payload["body"]["event"].Select(e => (string)e["event_id"]).ToArray();
-        }
-
         [Fact]
         public void PendingEventsAreCachedAtShutdownAndSentOnTheNextRun()
         {

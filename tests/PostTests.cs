@@ -14,7 +14,7 @@ namespace Briviro.Tests
         private static string[] EventIds(Post post)
         {
             Assert.Equal("event", post.Endpoint);
-            return post.Json["body"]["event"].Select(e => (string)e["event_id"]).ToArray();
+            return EventIds(post.Json);
         }
 
         [Fact]

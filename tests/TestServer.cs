@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -93,6 +94,11 @@ namespace Briviro.Tests
         internal static BriviroAnalytics NewAnalytics()
         {
             return new BriviroAnalytics("TestApp", "1.0", "test-key");
+        }
+
+        internal static string[] EventIds(JObject payload)
+        {
+            return payload["body"]["event"].Select(e => (string)e["event_id"]).ToArray();
         }
     }
 }
