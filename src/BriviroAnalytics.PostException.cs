@@ -32,9 +32,11 @@ namespace Briviro {
         /// </summary>
         public void PostException(UnhandledExceptionEventArgs args) {
             var hash = args.ExceptionObject.ToString();
-            if (PostedErrors.Contains(hash))
-                return;
-            PostedErrors.Add(hash);
+            lock (LockObj) {
+                if (PostedErrors.Contains(hash))
+                    return;
+                PostedErrors.Add(hash);
+            }
 
             PostException(hash, "UnhandledException", "");
         }
@@ -53,9 +55,11 @@ namespace Briviro {
             // Errors inside reporting are written to the console, never rethrown.
             try {
                 var hash = exception.GetHash();
-                if (PostedErrors.Contains(hash))
-                    return;
-                PostedErrors.Add(hash);
+                lock (LockObj) {
+                    if (PostedErrors.Contains(hash))
+                        return;
+                    PostedErrors.Add(hash);
+                }
 
                 PostException(exception.ToString(), tips, context);
             } catch (Exception e) {

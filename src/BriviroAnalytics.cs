@@ -130,7 +130,7 @@ namespace Briviro
         /// <summary>
         /// 把当前缓存在内存中的事件保存到本地
         /// </summary>
-        public async void CacheDataToLocal()
+        public void CacheDataToLocal()
         {
             // Called at shutdown to write pending events and queued tasks to disk for
             // PostCacheData on the next run.
@@ -158,9 +158,8 @@ namespace Briviro
                 {
                     // Dequeues whatever is queued now; items taken by PostAsync meanwhile are sent
                     // rather than cached.
-                    while (_taskQueue.Count > 0)
+                    while (_taskQueue.TryDequeue(out var taskItem))
                     {
-                        var taskItem = await _taskQueue.DequeueAsync();
                         taskItem.Cache();
                     }
                 }

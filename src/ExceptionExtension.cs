@@ -18,7 +18,7 @@ namespace Briviro {
                     return "OutOfMemoryException";
 
                 return string.Join(null,
-                    exception.StackTrace.Split(Environment.NewLine.ToCharArray()).Take(5));
+                    exception.StackTrace.Split(Environment.NewLine.ToCharArray(), StringSplitOptions.RemoveEmptyEntries).Take(5));
             } catch (Exception) {
                 // Reached e.g. when StackTrace is null; the returned key is then null.
                 return exception.StackTrace;

@@ -14,20 +14,6 @@ namespace Sytazo.Threading
         private readonly Queue<TaskCompletionSource<T>> _waiters = new Queue<TaskCompletionSource<T>>();
         private bool _isDisposed;
 
-        /// <summary>
-        /// Items queued and not yet handed to a consumer.
-        /// </summary>
-        public int Count
-        {
-            get
-            {
-                lock (_items)
-                {
-                    return _items.Count;
-                }
-            }
-        }
-
         public void Enqueue(T item)
         {
             TaskCompletionSource<T> waiter;
@@ -61,6 +47,19 @@ namespace Sytazo.Threading
                 var waiter = new TaskCompletionSource<T>(TaskCreationOptions.RunContinuationsAsynchronously);
                 _waiters.Enqueue(waiter);
                 return waiter.Task;
+            }
+        }
+
+        /// <summary>
+        /// Takes the next queued item without waiting; false when none is queued.
+        /// </summary>
+        public bool TryDequeue(out T item)
+        {
+            lock (_items)
+            {
+                var any = _items.Count > 0;
+                item = any ? _items.Dequeue() : default(T);
+                return any;
             }
         }
 
