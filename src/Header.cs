@@ -117,7 +117,7 @@ namespace Briviro
             Osbit = Info.Osbit;
             OsVersion = Environment.OSVersion.Version.ToString();
             CPU = Info.CPU;
-            RAMSiz = Info.Arm;
+            RAMSiz = Info.RamSize;
             // Culture name such as "zh-CN".
             Language = CultureInfo.CurrentCulture.Name;
             Timezone = Info.TimeZone;

@@ -89,7 +89,7 @@ namespace Briviro
         /// <summary>
         /// 内存大小，单位 GB
         /// </summary>
-        public static string Arm
+        public static string RamSize
         {
             get
             {
