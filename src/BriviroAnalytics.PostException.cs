@@ -127,7 +127,7 @@ namespace Briviro {
                 // Past 210 entries (100 * 2 + 10), 100 entries after the first 10 are removed, so
                 // the first ten operations are always kept.
                 if (Operations.Count > DefaultMaxCacheCount * 2 + SolidCount) {
-                    for (var i = SolidCount; i < SolidCount + 100; i++) {
+                    for (var i = SolidCount; i < SolidCount + DefaultMaxCacheCount; i++) {
                         // Always removes at the same index because the list shifts after each
                         // removal.
                         Operations.RemoveAt(SolidCount);
