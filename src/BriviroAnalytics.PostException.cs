@@ -31,14 +31,14 @@ namespace Briviro {
         /// Deduplicated by the full exception text, not by stack hash.
         /// </summary>
         public void PostException(UnhandledExceptionEventArgs args) {
-            var hash = args.ExceptionObject.ToString();
+            var exceptionText = args.ExceptionObject.ToString();
             lock (LockObj) {
-                if (PostedErrors.Contains(hash))
+                if (PostedErrors.Contains(exceptionText))
                     return;
-                PostedErrors.Add(hash);
+                PostedErrors.Add(exceptionText);
             }
 
-            PostException(hash, "UnhandledException", "");
+            PostException(exceptionText, "UnhandledException", "");
         }
 
         /// <summary>
