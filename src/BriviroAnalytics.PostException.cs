@@ -146,7 +146,7 @@ namespace Briviro {
                 var count = Operations.Count;
                 var redundantCount = Math.Max(count - DefaultMaxCacheCount, 0);
                 var results = Operations.Where((value, index) => index < SolidCount || index >= (redundantCount + SolidCount));
-                return string.Join(Environment.NewLine, results) ?? "";                
+                return string.Join(Environment.NewLine, results);
             }
         }
     }
